@@ -21,7 +21,7 @@ namespace TCM
         /// </summary>
         public override int SaveChanges()
         {
-            var addedEntities = ChangeTracker.Entries().Where(e => e.State == System.Data.EntityState.Added);
+            var addedEntities = ChangeTracker.Entries().Where(e => e.State == EntityState.Added);
             foreach (var entity in addedEntities)
             {
                 var current = entity;
@@ -34,7 +34,7 @@ namespace TCM
                 current.Property(typeName).CurrentValue = Guid.NewGuid();
                 current.Property("CREATEDON").CurrentValue = DateTime.Now;
             }
-            var modifiedEntities = ChangeTracker.Entries().Where(e => e.State == System.Data.EntityState.Modified);
+            var modifiedEntities = ChangeTracker.Entries().Where(e => e.State == EntityState.Modified);
             foreach (var entity in modifiedEntities)
             {
                 var current = entity;
