@@ -42,8 +42,7 @@ namespace TCM
             }
             // Keys and timestamps are set above before the base save, so they are stored in the
             // same call.
-            var result = base.SaveChanges();
-            return result;
+            return base.SaveChanges();
         }
     }
 }
